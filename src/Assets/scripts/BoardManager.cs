@@ -1074,6 +1074,10 @@ public class BoardManager : MonoBehaviour, IPointerDownHandler, IDragHandler
             chosen_tile_idle = chosen.animator.GetCurrentAnimatorStateInfo(0).IsName("Base Layer.Idle");
         } while(previous_tile_idle == false || chosen_tile_idle == false);
 
+        //swap stays, so set the swapped tiles to their places
+        previous.transform.localPosition = new Vector3(start_offset_X + tile_size * previousSelected_x, start_offset_Y + tile_size * previousSelected_y, 0);
+        chosen.transform.localPosition = new Vector3(start_offset_X + tile_size * index_x, start_offset_Y + tile_size * index_y, 0);
+
         IsAnimatingLock = false;
            
     }
