@@ -115,8 +115,7 @@ public class JobTests {
 
 	[Fact]
 	public void A_tap_selects_and_a_swap_that_makes_a_line_fuses_it_into_the_next_value() {
-		Play.Start();
-		Play.Do("click PlayButton");
+		Play.StartGame();
 		var cells = Program.Cells();
 		Assert.Contains("FrameBottom", Program.Show());
 		Assert.Equal(8 * 16, cells.Count);
@@ -144,8 +143,7 @@ public class JobTests {
 
 	[Fact]
 	public void With_no_line_left_to_make_the_message_shows_and_any_swap_costs_a_move() {
-		Play.Start();
-		Play.Do("click PlayButton");
+		Play.StartGame();
 		Play.Board("..0", "00.");
 		Play.Swap(2, 1, 2, 0);
 		Assert.True(Play.Shows("NoMovesMessage: "));
@@ -157,8 +155,7 @@ public class JobTests {
 
 	[Fact]
 	public void When_the_moves_run_out_the_game_ends_and_stores_the_best_score() {
-		Play.Start();
-		Play.Do("click PlayButton");
+		Play.StartGame();
 		Play.RunOutOfMoves();
 		Assert.True(Play.Shows("YourScoreText: 1.5% efficiency"));
 		Assert.True(Play.Shows("HighScoreText: New Best: 1.5%"));
@@ -170,8 +167,7 @@ public class JobTests {
 
 	[Fact]
 	public void Predicted_mode_shows_a_red_line_and_the_next_row_above_the_board() {
-		Play.Start(("SETTING_GAME_MODE", 1));
-		Play.Do("click PlayButton");
+		Play.StartGame(("SETTING_GAME_MODE", 1));
 		Assert.Contains("RedLine x8", Program.Show());
 		Play.Board("..0", "00.");
 		Play.Swap(2, 1, 2, 0);
@@ -181,8 +177,7 @@ public class JobTests {
 
 	[Fact]
 	public void Endless_mode_shows_its_mark_and_fuses_away_a_bottom_row_of_top_density_tiles() {
-		Play.Start(("SETTING_GAME_MODE", 2));
-		Play.Do("click PlayButton");
+		Play.StartGame(("SETTING_GAME_MODE", 2));
 		string screen = Program.Show();
 		Assert.Contains("Infinity6", screen);
 		Assert.DoesNotContain("Infinity5", screen);
@@ -194,8 +189,7 @@ public class JobTests {
 
 	[Fact]
 	public void The_left_pane_hides_the_arrows_and_tiles_above_the_top_density() {
-		Play.Start(("SETTING_LAST_DENSITY", 7));
-		Play.Do("click PlayButton");
+		Play.StartGame(("SETTING_LAST_DENSITY", 7));
 		string screen = Program.Show();
 		Assert.Contains("ArrowDown7", screen);
 		Assert.Contains("TileUI7", screen);

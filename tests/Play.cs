@@ -38,6 +38,12 @@ static class Play {
 		Restart();
 	}
 
+	// A start, then a click on PlayButton
+	public static void StartGame(params (string key, int value)[] prefs) {
+		Start(prefs);
+		Do("click PlayButton");
+	}
+
 	// The next start of the program: the scripts' static state is new, the PlayerPrefs are kept
 	public static void Restart() {
 		if (GameManager.instance) Object.Destroy(GameManager.instance.gameObject);
