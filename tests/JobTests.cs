@@ -139,6 +139,16 @@ public class JobTests {
 		Assert.True(Play.Shows("MovesDoneText: 1"));
 		Assert.True(Play.Shows("EfficiencyText: 0.1%"));
 		Assert.True(Play.Shows("MoveCounterText: 14"));
+
+		// Fused tiles make new lines while a column, then a row, is empty up to its last two cells
+		Play.StartGame();
+		Play.Board("222", "000", "222", "000...1", "222...1", "000.00.0");
+		Play.Swap(6, 0, 7, 0);
+		Assert.Equal(2, Play.Value(6, 0));
+		Play.StartGame();
+		Play.Board("....11.0", "......0", "......0", "020202", "020202", "020202");
+		Play.Swap(6, 5, 7, 5);
+		Assert.Equal(2, Play.Value(6, 3));
 	}
 
 	[Fact]

@@ -538,7 +538,7 @@ public class BoardManager : MonoBehaviour, IPointerDownHandler, IDragHandler
                 }
             }
             if (x > board_tiles_x - 3) { //min for 3 consecutive
-                break; //impossible to have more values; +board_tiles_y value is not reachable
+                continue; //impossible to have a match in this row, go to next one
             } else { //at least 3 tiles can be in a match yet
                 matrix.value = tiles[x,y].GetComponent<Tile>().tile_value; //whole match is initialize by this tile and added
                 matrix.match_tiles.Add(new Match.pos_index(x, y));
@@ -610,7 +610,7 @@ public class BoardManager : MonoBehaviour, IPointerDownHandler, IDragHandler
                 }
             }
             if (y > board_tiles_y - 3) { //min for 3 consecutive
-                break; //impossible to have more values; +board_tiles_y value is not reachable
+                continue; //impossible to have a match in this column, go to next one
             } else { //at least 3 tiles can be in a match yet
                 matrix.value = tiles[x,y].GetComponent<Tile>().tile_value; //whole match is initialize by this tile and added
                 matrix.match_tiles.Add(new Match.pos_index(x, y));
