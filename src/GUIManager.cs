@@ -28,7 +28,7 @@ public class GUIManager : MonoBehaviour {
 
 			void Awake(){
 				GameManager.instance.gameOver  = false;
-				moveCounter                    = 15;
+				moveCounter                    = GameParameters.STARTING_MOVES;
 				moveCounterTxt.text            = moveCounter.ToString ();
 				gameOverPanel.SetActive (false);
 				MenuDialogPanel.SetActive (false);

@@ -61,13 +61,13 @@ public class GameManager : MonoBehaviour {
 		bool isMinorVerFound = PlayerPrefs.HasKey("GAME_MINOR_VERSION");
 		if (isMajorVerFound && isMinorVerFound) {
 			// Migration scripts come here later on
-			if (1 != PlayerPrefs.GetInt("GAME_MAJOR_VERSION") || 1 != PlayerPrefs.GetInt("GAME_MAJOR_VERSION")) {
-				PlayerPrefs.SetInt("GAME_MAJOR_VERSION", 1);
-				PlayerPrefs.SetInt("GAME_MINOR_VERSION", 0);
+			if (GameParameters.GAME_MAJOR_VERSION != PlayerPrefs.GetInt("GAME_MAJOR_VERSION") || GameParameters.GAME_MAJOR_VERSION != PlayerPrefs.GetInt("GAME_MAJOR_VERSION")) {
+				PlayerPrefs.SetInt("GAME_MAJOR_VERSION", GameParameters.GAME_MAJOR_VERSION);
+				PlayerPrefs.SetInt("GAME_MINOR_VERSION", GameParameters.GAME_MINOR_VERSION);
 			}
 		} else {
-			PlayerPrefs.SetInt("GAME_MAJOR_VERSION", 1);
-			PlayerPrefs.SetInt("GAME_MINOR_VERSION", 0);
+			PlayerPrefs.SetInt("GAME_MAJOR_VERSION", GameParameters.GAME_MAJOR_VERSION);
+			PlayerPrefs.SetInt("GAME_MINOR_VERSION", GameParameters.GAME_MINOR_VERSION);
 		}
 	}
 

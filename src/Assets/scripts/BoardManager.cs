@@ -154,17 +154,17 @@ public class BoardManager : MonoBehaviour, IPointerDownHandler, IDragHandler
         frame_bottom = Instantiate(instant_frame_bottom) as GameObject;
         frame_bottom.transform.SetParent(transform, false);
         frame_bottom.transform.localPosition = new Vector3(start_offset_X, start_offset_Y - 3, 0); //-3 so perfect fit    
-        frame_bottom.GetComponent<RectTransform>().localScale = new Vector3(((float)board_tiles_x * (float)tile_size) / 90, (float)tile_size / 90, 1); 
+        frame_bottom.GetComponent<RectTransform>().localScale = new Vector3(((float)board_tiles_x * (float)tile_size) / GameParameters.TILE_SIZE, (float)tile_size / GameParameters.TILE_SIZE, 1); 
         
         frame_right = Instantiate(instant_frame_right) as GameObject;
         frame_right.transform.SetParent(transform, false);
         frame_right.transform.localPosition = new Vector3(start_offset_X + tile_size * board_tiles_x, start_offset_Y - 3, 0); //3 so perfect fit
-        frame_right.GetComponent<RectTransform>().localScale = new Vector3((float)tile_size / 90, ((float)board_tiles_y * tile_size)  / 90, 1); 
+        frame_right.GetComponent<RectTransform>().localScale = new Vector3((float)tile_size / GameParameters.TILE_SIZE, ((float)board_tiles_y * tile_size)  / GameParameters.TILE_SIZE, 1); 
 
         frame_left = Instantiate(instant_frame_left) as GameObject;
         frame_left.transform.SetParent(transform, false);
         frame_left.transform.localPosition = new Vector3(start_offset_X - 3, start_offset_Y - 3, 0); //3 so perfect fit
-        frame_left.GetComponent<RectTransform>().localScale = new Vector3((float)tile_size / 90, ((float)board_tiles_y * tile_size) / 90, 1); 
+        frame_left.GetComponent<RectTransform>().localScale = new Vector3((float)tile_size / GameParameters.TILE_SIZE, ((float)board_tiles_y * tile_size) / GameParameters.TILE_SIZE, 1); 
 
         
         //instantiate match lights
@@ -261,7 +261,7 @@ public class BoardManager : MonoBehaviour, IPointerDownHandler, IDragHandler
         tile.transform.localPosition = new Vector3(start_offset_X + tile_size * x, start_offset_Y + tile_size * y, 0);
         tile.transform.localRotation = Quaternion.identity;
         
-        tiles[x,y].GetComponent<RectTransform>().localScale = new Vector3((float)tile_size/90, (float)tile_size/90, 1); 
+        tiles[x,y].GetComponent<RectTransform>().localScale = new Vector3((float)tile_size/GameParameters.TILE_SIZE, (float)tile_size/GameParameters.TILE_SIZE, 1); 
 
         return;
 
@@ -355,21 +355,21 @@ public class BoardManager : MonoBehaviour, IPointerDownHandler, IDragHandler
                     swapped_tile_upgraded[1] = 0;
                     swapped_tiles_indexes.Add(new Match.pos_index(index_x, index_y));
                     swapped_tiles_indexes.Add(new Match.pos_index(previousSelected_x, previousSelected_y));
-                    StartCoroutine(wait_anim_end_then_fall(0.02f));
+                    StartCoroutine(wait_anim_end_then_fall(GameParameters.WAIT_ANIM_END_SAMPLE_TIME));
                     return;
                 }
                 GUIManager.instance.Score++;
                 GUIManager.instance.MoveCounter--;
                 VisualizeMovesCounter(-1);
                 no_matches_flag = AreNoMatchesNextTurn();
-                StartCoroutine(wait_anim_end_only(0.02f));
+                StartCoroutine(wait_anim_end_only(GameParameters.WAIT_ANIM_END_SAMPLE_TIME));
 
                 GUIManager.instance.SetNoMoves(no_matches_flag);
                 
                 
             } else if (is_matches_on_board(false) == false)  {  
                 Debug.Log("Swap : No matches found , swapping back");
-                StartCoroutine(wait_anim_end_then_swap_back(0.02f));
+                StartCoroutine(wait_anim_end_then_swap_back(GameParameters.WAIT_ANIM_END_SAMPLE_TIME));
                 
             } else { //swap was OK with matches, falling process, 
                 Debug.Log("Swap : Matches found on swap");
@@ -378,7 +378,7 @@ public class BoardManager : MonoBehaviour, IPointerDownHandler, IDragHandler
                 swapped_tile_upgraded[1] = 0;
                 swapped_tiles_indexes.Add(new Match.pos_index(index_x, index_y));
                 swapped_tiles_indexes.Add(new Match.pos_index(previousSelected_x, previousSelected_y));
-                StartCoroutine(wait_anim_end_then_fall(0.02f));
+                StartCoroutine(wait_anim_end_then_fall(GameParameters.WAIT_ANIM_END_SAMPLE_TIME));
                
             }   
         }
@@ -919,7 +919,7 @@ public class BoardManager : MonoBehaviour, IPointerDownHandler, IDragHandler
             GameObject red_line = Instantiate(instant_red_line) as GameObject;
             red_line.transform.SetParent(transform, false);
             red_line.transform.localPosition = new Vector3(start_offset_X + tile_size * x, start_offset_Y + tile_size * board_tiles_y, 0);
-            red_line.GetComponent<RectTransform>().localScale = new Vector3((float)tile_size/90, (float)tile_size/90, 1); 
+            red_line.GetComponent<RectTransform>().localScale = new Vector3((float)tile_size/GameParameters.TILE_SIZE, (float)tile_size/GameParameters.TILE_SIZE, 1); 
         }
 
     }
@@ -972,7 +972,7 @@ public class BoardManager : MonoBehaviour, IPointerDownHandler, IDragHandler
             red_square = Instantiate(instant_red_square) as GameObject;
             red_square.transform.SetParent(transform, false);
             red_square.transform.localPosition = new Vector3(start_offset_X + tile_size * x, start_offset_Y + tile_size * y, 0);
-            red_square.GetComponent<RectTransform>().localScale = new Vector3((float)tile_size/90, (float)tile_size/90, 1); 
+            red_square.GetComponent<RectTransform>().localScale = new Vector3((float)tile_size/GameParameters.TILE_SIZE, (float)tile_size/GameParameters.TILE_SIZE, 1); 
         } else {
             
             Destroy(red_square);
@@ -1022,7 +1022,7 @@ public class BoardManager : MonoBehaviour, IPointerDownHandler, IDragHandler
                 fusion = Instantiate(instant_fusion) as GameObject;
                 fusion.transform.SetParent(transform, false);
                 fusion.transform.localPosition = new Vector3(start_offset_X + tile_size * tile_loc.x, start_offset_Y + tile_size * tile_loc.y, 0);
-                fusion.GetComponent<RectTransform>().localScale = new Vector3((float)tile_size/90, (float)tile_size/90, 1); 
+                fusion.GetComponent<RectTransform>().localScale = new Vector3((float)tile_size/GameParameters.TILE_SIZE, (float)tile_size/GameParameters.TILE_SIZE, 1); 
     
             //animate scaling to 0 in WAIT_BEFORE_POP seconds
                 StartCoroutine(scaleOverTime(fusion.transform, new Vector3(0,0,0), GameParameters.WAIT_BEFORE_POP));
@@ -1314,7 +1314,7 @@ public class BoardManager : MonoBehaviour, IPointerDownHandler, IDragHandler
         }//end for
        
        //animation will animate if not 0, otherwise stay same , wait til all animations end, and then make array fixes:
-        yield return StartCoroutine(wait_all_anim_end(0.02f));  
+        yield return StartCoroutine(wait_all_anim_end(GameParameters.WAIT_ANIM_END_SAMPLE_TIME));  
 
         //fix tiles list to have falling tiles and for secon half new tiles positions
         for (int x = 0 ; x < board_tiles_x ; x++) {
@@ -1444,7 +1444,7 @@ public class BoardManager : MonoBehaviour, IPointerDownHandler, IDragHandler
                 GameObject red_square1 = Instantiate(instant_red_square) as GameObject;
                 red_square1.transform.SetParent(transform, false);
                 red_square1.transform.localPosition = new Vector3(start_offset_X + tile_size * x, start_offset_Y + tile_size * y, 0);
-                red_square1.GetComponent<RectTransform>().localScale = new Vector3((float)tile_size/90, (float)tile_size/90, 1); 
+                red_square1.GetComponent<RectTransform>().localScale = new Vector3((float)tile_size/GameParameters.TILE_SIZE, (float)tile_size/GameParameters.TILE_SIZE, 1); 
             }
         }
 
