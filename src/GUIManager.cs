@@ -45,7 +45,7 @@ public class GUIManager : MonoBehaviour {
 				set {
 					score           = value;
 					movesdoneTxt.text = score.ToString();
-					efficiency = (float)score / 10.0f;
+					efficiency = score / 10.0f;
 					effTxt.text       = efficiency.ToString() + "%";
 				}
 			}
@@ -77,7 +77,7 @@ public class GUIManager : MonoBehaviour {
 				if(score > HighScore){
 					highScoreTxt.text    = "New Best: " +  efficiency.ToString () + "%";
 				} else {
-					highScoreTxt.text    = "Best: " +  (+(float)HighScore/10.0f).ToString () + "%";
+					highScoreTxt.text    = "Best: " +  (HighScore/10.0f).ToString () + "%";
 				}
 
 				yourScoreTxt.text    =  efficiency.ToString () + "% efficiency";

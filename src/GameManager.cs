@@ -190,10 +190,8 @@ public class GameManager : MonoBehaviour {
 	}
 
 	public void MyGetPrefKeyInt (ref int ref_GameParameters, string key_name) {
-		int old_value = ref_GameParameters;
 		if(PlayerPrefs.HasKey(key_name) == false) {
-			ref_GameParameters = old_value;
-			PlayerPrefs.SetInt(key_name, old_value);
+			PlayerPrefs.SetInt(key_name, ref_GameParameters);
 		} else {
 			ref_GameParameters = PlayerPrefs.GetInt(key_name);
 		}

@@ -25,7 +25,7 @@ public class HighScoreGUIManager : MonoBehaviour {
 		};
 		// Shown as efficiency, the way GUIManager shows a best score
 		for (int i = 0; i < high_scores.Length; i++) {
-			classicHighScoreTxts[i].text = ((float)high_scores[i] / 10.0f).ToString() + "%";
+			classicHighScoreTxts[i].text = (high_scores[i] / 10.0f).ToString() + "%";
 		}
 	}
 }

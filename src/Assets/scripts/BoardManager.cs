@@ -90,8 +90,7 @@ public class BoardManager : MonoBehaviour, IPointerDownHandler, IDragHandler
     {
         instance = GetComponent<BoardManager>();
         
-        GameObject canvasHolder = null;
-        canvasHolder = GameObject.FindWithTag("MainCanvas");
+        GameObject canvasHolder = GameObject.FindWithTag("MainCanvas");
         if (canvasHolder == null) {
         	Debug.LogError("holder for Canvas is null :(");
         }
@@ -151,40 +150,40 @@ public class BoardManager : MonoBehaviour, IPointerDownHandler, IDragHandler
         
         Debug.Log("first tile LL corner at " + first_tile_LL_coord.x + "," + first_tile_LL_coord.y);
         //instantiate frame
-        frame_bottom = Instantiate(instant_frame_bottom) as GameObject;
+        frame_bottom = Instantiate(instant_frame_bottom);
         frame_bottom.transform.SetParent(transform, false);
         frame_bottom.transform.localPosition = new Vector3(start_offset_X, start_offset_Y - 3, 0); //-3 so perfect fit    
-        frame_bottom.GetComponent<RectTransform>().localScale = new Vector3(((float)board_tiles_x * (float)tile_size) / GameParameters.TILE_SIZE, (float)tile_size / GameParameters.TILE_SIZE, 1); 
+        frame_bottom.GetComponent<RectTransform>().localScale = new Vector3(((float)board_tiles_x * tile_size) / GameParameters.TILE_SIZE, (float)tile_size / GameParameters.TILE_SIZE, 1); 
         
-        frame_right = Instantiate(instant_frame_right) as GameObject;
+        frame_right = Instantiate(instant_frame_right);
         frame_right.transform.SetParent(transform, false);
         frame_right.transform.localPosition = new Vector3(start_offset_X + tile_size * board_tiles_x, start_offset_Y - 3, 0); //3 so perfect fit
         frame_right.GetComponent<RectTransform>().localScale = new Vector3((float)tile_size / GameParameters.TILE_SIZE, ((float)board_tiles_y * tile_size)  / GameParameters.TILE_SIZE, 1); 
 
-        frame_left = Instantiate(instant_frame_left) as GameObject;
+        frame_left = Instantiate(instant_frame_left);
         frame_left.transform.SetParent(transform, false);
         frame_left.transform.localPosition = new Vector3(start_offset_X - 3, start_offset_Y - 3, 0); //3 so perfect fit
         frame_left.GetComponent<RectTransform>().localScale = new Vector3((float)tile_size / GameParameters.TILE_SIZE, ((float)board_tiles_y * tile_size) / GameParameters.TILE_SIZE, 1); 
 
         
         //instantiate match lights
-        match_3_lights = Instantiate(instant_match_3_lights) as GameObject;
+        match_3_lights = Instantiate(instant_match_3_lights);
         match_3_lights.transform.SetParent(transform, false);
         match_3_lights.transform.localPosition = new Vector3(start_offset_X + tile_size*board_tiles_x + 4, start_offset_Y - 3, 0); 
 
-        match_4_lights = Instantiate(instant_match_4_lights) as GameObject;
+        match_4_lights = Instantiate(instant_match_4_lights);
         match_4_lights.transform.SetParent(transform, false);
         match_4_lights.transform.localPosition = new Vector3(start_offset_X + tile_size*board_tiles_x + 4, start_offset_Y - 3 + 50, 0); 
         match_4_lights.GetComponent<RectTransform>().localScale = new Vector3(1, 
-            ((float)board_tiles_y * (float)tile_size - 50f) / 900, 1);
+            ((float)board_tiles_y * tile_size - 50f) / 900, 1);
         match_4_lights.SetActive(false);
 
-        float every_boby = ((float)board_tiles_y * (float)tile_size - 50f) / 2 + 47;
-        match_5_lights = Instantiate(instant_match_5_lights) as GameObject;
+        float every_boby = ((float)board_tiles_y * tile_size - 50f) / 2 + 47;
+        match_5_lights = Instantiate(instant_match_5_lights);
         match_5_lights.transform.SetParent(transform, false);
         match_5_lights.transform.localPosition = new Vector3(start_offset_X + tile_size*board_tiles_x + 4, start_offset_Y + every_boby, 0); 
         match_5_lights.GetComponent<RectTransform>().localScale = new Vector3(1, 
-            ((float)board_tiles_y * (float)tile_size - 50f) / 900, 1);
+            ((float)board_tiles_y * tile_size - 50f) / 900, 1);
         match_5_lights.SetActive(false);
 
         
@@ -244,7 +243,7 @@ public class BoardManager : MonoBehaviour, IPointerDownHandler, IDragHandler
     }
 
     void CreateTile(int x, int y, int tile_value, bool visible) {
-        GameObject tile = Instantiate(instant_tile) as GameObject;
+        GameObject tile = Instantiate(instant_tile);
         if(!visible) {
         	tile.GetComponent<CanvasRenderer>().SetAlpha(0);
         }
@@ -916,7 +915,7 @@ public class BoardManager : MonoBehaviour, IPointerDownHandler, IDragHandler
     void RedLineForPredicted() {
 
         for (int x = 0 ; x < board_tiles_x ; x++) {
-            GameObject red_line = Instantiate(instant_red_line) as GameObject;
+            GameObject red_line = Instantiate(instant_red_line);
             red_line.transform.SetParent(transform, false);
             red_line.transform.localPosition = new Vector3(start_offset_X + tile_size * x, start_offset_Y + tile_size * board_tiles_y, 0);
             red_line.GetComponent<RectTransform>().localScale = new Vector3((float)tile_size/GameParameters.TILE_SIZE, (float)tile_size/GameParameters.TILE_SIZE, 1); 
@@ -969,7 +968,7 @@ public class BoardManager : MonoBehaviour, IPointerDownHandler, IDragHandler
 
     void RedSquare(bool turn_on, int x, int y) {
         if (turn_on == true) {
-            red_square = Instantiate(instant_red_square) as GameObject;
+            red_square = Instantiate(instant_red_square);
             red_square.transform.SetParent(transform, false);
             red_square.transform.localPosition = new Vector3(start_offset_X + tile_size * x, start_offset_Y + tile_size * y, 0);
             red_square.GetComponent<RectTransform>().localScale = new Vector3((float)tile_size/GameParameters.TILE_SIZE, (float)tile_size/GameParameters.TILE_SIZE, 1); 
@@ -986,21 +985,21 @@ public class BoardManager : MonoBehaviour, IPointerDownHandler, IDragHandler
         switch (change)
         {
             case -1:
-                minus_one_text = Instantiate(instant_minus_one_text) as GameObject;
+                minus_one_text = Instantiate(instant_minus_one_text);
                 minus_one_text.SetActive(true);
                 minus_one_text.transform.SetParent(moveCounterImage.transform, false);
                 StartCoroutine(moveUpDown(minus_one_text.transform, -1, duration));
                 Destroy(minus_one_text, duration);
                 break;
             case 0:
-                zero_text = Instantiate(instant_zero_text) as GameObject;
+                zero_text = Instantiate(instant_zero_text);
                 zero_text.SetActive(true);
                 zero_text.transform.SetParent(moveCounterImage.transform, false);
                 StartCoroutine(moveUpDown(zero_text.transform, 0, duration));
                 Destroy(zero_text, duration);
                  break;
             case 1:
-                plus_one_text = Instantiate(instant_plus_one_text) as GameObject;
+                plus_one_text = Instantiate(instant_plus_one_text);
                 plus_one_text.SetActive(true);
                 plus_one_text.transform.SetParent(moveCounterImage.transform, false);
                 StartCoroutine(moveUpDown(plus_one_text.transform, 1, duration));
@@ -1019,7 +1018,7 @@ public class BoardManager : MonoBehaviour, IPointerDownHandler, IDragHandler
 
             foreach (Match.pos_index tile_loc in matrix.match_tiles) {
                
-                fusion = Instantiate(instant_fusion) as GameObject;
+                fusion = Instantiate(instant_fusion);
                 fusion.transform.SetParent(transform, false);
                 fusion.transform.localPosition = new Vector3(start_offset_X + tile_size * tile_loc.x, start_offset_Y + tile_size * tile_loc.y, 0);
                 fusion.GetComponent<RectTransform>().localScale = new Vector3((float)tile_size/GameParameters.TILE_SIZE, (float)tile_size/GameParameters.TILE_SIZE, 1); 
@@ -1441,7 +1440,7 @@ public class BoardManager : MonoBehaviour, IPointerDownHandler, IDragHandler
         for (int x = 0 ; x < board_tiles_x ; x++) {
             for (int y = 0 ; y < board_tiles_y ; y++) {
  
-                GameObject red_square1 = Instantiate(instant_red_square) as GameObject;
+                GameObject red_square1 = Instantiate(instant_red_square);
                 red_square1.transform.SetParent(transform, false);
                 red_square1.transform.localPosition = new Vector3(start_offset_X + tile_size * x, start_offset_Y + tile_size * y, 0);
                 red_square1.GetComponent<RectTransform>().localScale = new Vector3((float)tile_size/GameParameters.TILE_SIZE, (float)tile_size/GameParameters.TILE_SIZE, 1); 
