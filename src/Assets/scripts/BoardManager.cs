@@ -178,10 +178,10 @@ public class BoardManager : MonoBehaviour, IPointerDownHandler, IDragHandler
             ((float)board_tiles_y * tile_size - 50f) / 900, 1);
         match_4_lights.SetActive(false);
 
-        float every_boby = ((float)board_tiles_y * tile_size - 50f) / 2 + 47;
+        float match_5_lights_y = ((float)board_tiles_y * tile_size - 50f) / 2 + 47;
         match_5_lights = Instantiate(instant_match_5_lights);
         match_5_lights.transform.SetParent(transform, false);
-        match_5_lights.transform.localPosition = new Vector3(start_offset_X + tile_size*board_tiles_x + 4, start_offset_Y + every_boby, 0); 
+        match_5_lights.transform.localPosition = new Vector3(start_offset_X + tile_size*board_tiles_x + 4, start_offset_Y + match_5_lights_y, 0); 
         match_5_lights.GetComponent<RectTransform>().localScale = new Vector3(1, 
             ((float)board_tiles_y * tile_size - 50f) / 900, 1);
         match_5_lights.SetActive(false);
@@ -520,7 +520,7 @@ public class BoardManager : MonoBehaviour, IPointerDownHandler, IDragHandler
 
     void FindAllMatches(List<Match> all_matches) { //MAIN function to process in game matches, for first column matches and so on
 
-        Match matrix = null;
+        Match match = null;
         int second_tile_value;
         
         List<Match> starting_matches = new List<Match>();
@@ -528,7 +528,7 @@ public class BoardManager : MonoBehaviour, IPointerDownHandler, IDragHandler
         //colomns matches
         for (int y = 0 ; y < board_tiles_y ; y ++) {
 
-            matrix = new Match();
+            match = new Match();
 
             int x = 0;
             for (; x < board_tiles_x ; x++) { //will find alone tile or match first tile
@@ -539,8 +539,8 @@ public class BoardManager : MonoBehaviour, IPointerDownHandler, IDragHandler
             if (x > board_tiles_x - 3) { //min for 3 consecutive
                 continue; //impossible to have a match in this row, go to next one
             } else { //at least 3 tiles can be in a match yet
-                matrix.value = tiles[x,y].GetComponent<Tile>().tile_value; //whole match is initialize by this tile and added
-                matrix.match_tiles.Add(new Match.pos_index(x, y));
+                match.value = tiles[x,y].GetComponent<Tile>().tile_value; //whole match is initialize by this tile and added
+                match.match_tiles.Add(new Match.pos_index(x, y));
             }
 
             int match_counter = 1;
@@ -555,40 +555,40 @@ public class BoardManager : MonoBehaviour, IPointerDownHandler, IDragHandler
                 
                 if (skip_flag == true) {
                     skip_flag = false;
-                    matrix = new Match();
-                    matrix.value = tiles[x1,y].GetComponent<Tile>().tile_value;
-                    matrix.match_tiles.Add(new Match.pos_index(x1, y));
+                    match = new Match();
+                    match.value = tiles[x1,y].GetComponent<Tile>().tile_value;
+                    match.match_tiles.Add(new Match.pos_index(x1, y));
                     match_counter = 1;
                     continue;
                 }
 
                 second_tile_value = tiles[x1,y].GetComponent<Tile>().tile_value;
 
-                if (matrix.value == second_tile_value) {
-                    matrix.match_tiles.Add(new Match.pos_index(x1, y));
+                if (match.value == second_tile_value) {
+                    match.match_tiles.Add(new Match.pos_index(x1, y));
                     match_counter++;
 
-                    if (match_counter > 2 && matrix.value < GameParameters.SETTING_LAST_DENSITY &&
+                    if (match_counter > 2 && match.value < GameParameters.SETTING_LAST_DENSITY &&
                         (x1 == board_tiles_x - 1 || tiles[x1+1,y] == null) ) {
-                        SetOriginalUpgradeMark(ref matrix);
-                        if (matrix.original_pos == false) {
-                            matrix.match_upgrade_tiles.Add(new Match.pos_index(x1-(match_counter/2), y));
+                        SetOriginalUpgradeMark(ref match);
+                        if (match.original_pos == false) {
+                            match.match_upgrade_tiles.Add(new Match.pos_index(x1-(match_counter/2), y));
                         }
-                        starting_matches.Add(matrix);
+                        starting_matches.Add(match);
                     }
 
                 } else {
-                    if (match_counter > 2 && matrix.value < GameParameters.SETTING_LAST_DENSITY) {
-                        SetOriginalUpgradeMark(ref matrix);
-                        if (matrix.original_pos == false) {
-                            matrix.match_upgrade_tiles.Add(new Match.pos_index(x1-(match_counter/2) - 1, y));
+                    if (match_counter > 2 && match.value < GameParameters.SETTING_LAST_DENSITY) {
+                        SetOriginalUpgradeMark(ref match);
+                        if (match.original_pos == false) {
+                            match.match_upgrade_tiles.Add(new Match.pos_index(x1-(match_counter/2) - 1, y));
                         }
-                        starting_matches.Add(matrix);
+                        starting_matches.Add(match);
                     }
 
-                    matrix = new Match();
-                    matrix.value = second_tile_value;
-                    matrix.match_tiles.Add(new Match.pos_index(x1, y));
+                    match = new Match();
+                    match.value = second_tile_value;
+                    match.match_tiles.Add(new Match.pos_index(x1, y));
                     match_counter = 1;
                     
                 }
@@ -600,7 +600,7 @@ public class BoardManager : MonoBehaviour, IPointerDownHandler, IDragHandler
         //rows matches
         for (int x = 0 ; x < board_tiles_x ; x ++) {
 
-            matrix = new Match();
+            match = new Match();
 
             int y = 0;
             for (; y < board_tiles_y ; y++) { //will find alone tile or match first tile
@@ -611,8 +611,8 @@ public class BoardManager : MonoBehaviour, IPointerDownHandler, IDragHandler
             if (y > board_tiles_y - 3) { //min for 3 consecutive
                 continue; //impossible to have a match in this column, go to next one
             } else { //at least 3 tiles can be in a match yet
-                matrix.value = tiles[x,y].GetComponent<Tile>().tile_value; //whole match is initialize by this tile and added
-                matrix.match_tiles.Add(new Match.pos_index(x, y));
+                match.value = tiles[x,y].GetComponent<Tile>().tile_value; //whole match is initialize by this tile and added
+                match.match_tiles.Add(new Match.pos_index(x, y));
             }
 
             int match_counter = 1;
@@ -627,42 +627,42 @@ public class BoardManager : MonoBehaviour, IPointerDownHandler, IDragHandler
                 
                 if (skip_flag == true) {
                     skip_flag = false;
-                    matrix = new Match();
-                    matrix.value = tiles[x,y1].GetComponent<Tile>().tile_value;
-                    matrix.match_tiles.Add(new Match.pos_index(x, y1));
+                    match = new Match();
+                    match.value = tiles[x,y1].GetComponent<Tile>().tile_value;
+                    match.match_tiles.Add(new Match.pos_index(x, y1));
                     match_counter = 1;
                     continue;
                 }
 
                 second_tile_value = tiles[x,y1].GetComponent<Tile>().tile_value;
 
-                if (matrix.value == second_tile_value) {
-                    matrix.match_tiles.Add(new Match.pos_index(x, y1));
+                if (match.value == second_tile_value) {
+                    match.match_tiles.Add(new Match.pos_index(x, y1));
                     match_counter++;
 
 
-                    if (match_counter > 2 && matrix.value < GameParameters.SETTING_LAST_DENSITY &&
+                    if (match_counter > 2 && match.value < GameParameters.SETTING_LAST_DENSITY &&
                         (y1 == board_tiles_y - 1 || tiles[x,y1 + 1] == null) ) {
-                        SetOriginalUpgradeMark(ref matrix);
-                        if (matrix.original_pos == false) {
-                            matrix.match_upgrade_tiles.Add(new Match.pos_index(x, y1 - (match_counter/2)));
+                        SetOriginalUpgradeMark(ref match);
+                        if (match.original_pos == false) {
+                            match.match_upgrade_tiles.Add(new Match.pos_index(x, y1 - (match_counter/2)));
                         }
-                        starting_matches.Add(matrix);
+                        starting_matches.Add(match);
                     }
 
                 } else {
-                    if (match_counter > 2 && matrix.value < GameParameters.SETTING_LAST_DENSITY) {
-                        SetOriginalUpgradeMark(ref matrix);
-                        if (matrix.original_pos == false) {
-                            matrix.match_upgrade_tiles.Add(new Match.pos_index(x, y1-(match_counter/2) - 1));
+                    if (match_counter > 2 && match.value < GameParameters.SETTING_LAST_DENSITY) {
+                        SetOriginalUpgradeMark(ref match);
+                        if (match.original_pos == false) {
+                            match.match_upgrade_tiles.Add(new Match.pos_index(x, y1-(match_counter/2) - 1));
                         }
 
-                        starting_matches.Add(matrix);
+                        starting_matches.Add(match);
                     }
 
-                    matrix = new Match();
-                    matrix.value = second_tile_value;
-                    matrix.match_tiles.Add(new Match.pos_index(x, y1));
+                    match = new Match();
+                    match.value = second_tile_value;
+                    match.match_tiles.Add(new Match.pos_index(x, y1));
                     match_counter = 1;
                     
                 }
@@ -688,18 +688,18 @@ public class BoardManager : MonoBehaviour, IPointerDownHandler, IDragHandler
                 do {
                     merge_flag = false;
 
-                    for (int i_k = starting_matches.Count - 1 ; i_k > 0  ; i_k--) { //IK = I + K
+                    for (int k = starting_matches.Count - 1 ; k > 0  ; k--) {
                     
-                        if (starting_matches[i_k].value == starting_matches[0].value) { //check if k and 0 first connected                    
+                        if (starting_matches[k].value == starting_matches[0].value) { //check if k and 0 first connected                    
 
                             foreach (Match.pos_index first_tile in starting_matches[0].match_tiles) {   
-                                foreach (Match.pos_index second_tile in starting_matches[i_k].match_tiles) {
+                                foreach (Match.pos_index second_tile in starting_matches[k].match_tiles) {
                                     if (first_tile.x == second_tile.x && first_tile.y == second_tile.y) {                                                      
-                                        UpdateUpgradeTiles(ref starting_matches,i_k); //left to updates upgrade tiles in list, if match_k are notoriginal
+                                        UpdateUpgradeTiles(ref starting_matches,k); //left to updates upgrade tiles in list, if match_k are notoriginal
                                         
                                         //add k to 0 and remove k from starting list 
-                                        starting_matches[0].match_tiles = starting_matches[0].match_tiles.Union(starting_matches[i_k].match_tiles).ToList();
-                                        starting_matches.RemoveAt(i_k);
+                                        starting_matches[0].match_tiles = starting_matches[0].match_tiles.Union(starting_matches[k].match_tiles).ToList();
+                                        starting_matches.RemoveAt(k);
 
                                         merge_flag = true;  
                                         break;
@@ -727,12 +727,12 @@ public class BoardManager : MonoBehaviour, IPointerDownHandler, IDragHandler
         if (GameParameters.SETTING_GAME_MODE == 2) {
             if (has_endless_match() == true) {
                 Debug.Log("FindAllMatches found ENDLESS MATCH");
-                matrix = new Match();
-                matrix.value = GameParameters.SETTING_LAST_DENSITY;
+                match = new Match();
+                match.value = GameParameters.SETTING_LAST_DENSITY;
                 for (int temp = 1 ; temp < board_tiles_x - 1 ; temp++) {
-                    matrix.match_tiles.Add(new Match.pos_index(temp, 0)); //row 0 is endless match , starts from 1 , ends before last
+                    match.match_tiles.Add(new Match.pos_index(temp, 0)); //row 0 is endless match , starts from 1 , ends before last
                 }
-                all_matches.Add(matrix);
+                all_matches.Add(match);
             } else {
                 Debug.Log("FindAllMatches found NO ENDLESS MATCH");
             }
@@ -1014,9 +1014,9 @@ public class BoardManager : MonoBehaviour, IPointerDownHandler, IDragHandler
         Debug.Log("Enter PopTiles");
 
         //make fuse animation on all tiles in matches
-        foreach (Match matrix in all_matches) {
+        foreach (Match match in all_matches) {
 
-            foreach (Match.pos_index tile_loc in matrix.match_tiles) {
+            foreach (Match.pos_index tile_loc in match.match_tiles) {
                
                 fusion = Instantiate(instant_fusion);
                 fusion.transform.SetParent(transform, false);
@@ -1033,22 +1033,22 @@ public class BoardManager : MonoBehaviour, IPointerDownHandler, IDragHandler
         yield return new WaitForSeconds(GameParameters.WAIT_BEFORE_POP);
 
         //delete all tiles that are in matches
-        foreach (Match matrix in all_matches) {
+        foreach (Match match in all_matches) {
 
-            foreach (Match.pos_index tile_loc in matrix.match_tiles) {
+            foreach (Match.pos_index tile_loc in match.match_tiles) {
                 Destroy(tiles[tile_loc.x, tile_loc.y]);
                 tiles[tile_loc.x, tile_loc.y] = null;
             }
 
-            if (GameParameters.SETTING_GAME_MODE == 2 && matrix.match_upgrade_tiles.Count == 0) { //no need to create new tile, no transform , no Fall processing
+            if (GameParameters.SETTING_GAME_MODE == 2 && match.match_upgrade_tiles.Count == 0) { //no need to create new tile, no transform , no Fall processing
                 
             }
             else {
-                CreateTile(matrix.match_upgrade_tiles[0].x, matrix.match_upgrade_tiles[0].y, matrix.value + 1, true);
+                CreateTile(match.match_upgrade_tiles[0].x, match.match_upgrade_tiles[0].y, match.value + 1, true);
                 if (swapped_tiles_indexes.Count == 2) {
-                    if (matrix.match_upgrade_tiles[0].x == swapped_tiles_indexes[0].x && matrix.match_upgrade_tiles[0].y == swapped_tiles_indexes[0].y) {
+                    if (match.match_upgrade_tiles[0].x == swapped_tiles_indexes[0].x && match.match_upgrade_tiles[0].y == swapped_tiles_indexes[0].y) {
                         swapped_tile_upgraded[0]++;
-                    } else if (matrix.match_upgrade_tiles[0].x == swapped_tiles_indexes[1].x && matrix.match_upgrade_tiles[0].y == swapped_tiles_indexes[1].y) {
+                    } else if (match.match_upgrade_tiles[0].x == swapped_tiles_indexes[1].x && match.match_upgrade_tiles[0].y == swapped_tiles_indexes[1].y) {
                         swapped_tile_upgraded[1]++;
                     }
                 }
@@ -1421,14 +1421,14 @@ public class BoardManager : MonoBehaviour, IPointerDownHandler, IDragHandler
     }
     public void Debug_FindAllMatches(List<Match> all_matches) {
 
-        foreach (Match matrix in all_matches) {
+        foreach (Match match in all_matches) {
             
-            Debug.Log("Match value : " + matrix.value);
-            foreach (Match.pos_index tile_loc in matrix.match_tiles) {
+            Debug.Log("Match value : " + match.value);
+            foreach (Match.pos_index tile_loc in match.match_tiles) {
                 Debug.Log("position : " + tile_loc.x + " , " + tile_loc.y);
             }
 
-            foreach (Match.pos_index check_upgrade_loc in matrix.match_upgrade_tiles) {
+            foreach (Match.pos_index check_upgrade_loc in match.match_upgrade_tiles) {
                 Debug.Log("Upgrade position : " + check_upgrade_loc.x + " , " + check_upgrade_loc.y);
             }
         }
