@@ -16,9 +16,9 @@ public static class GameParameters {
 	public static int MUSIC_VOLUME = 40; // Option
 	public static int EFFECTS_VOLUME = 70; // Option
 	// Time used in a coroutine and used to make animations happen
-	public static float WAIT_BEFORE_POP = 0.25f; // the lower this setting is, the faster the color gets influenced by neighbors
+	public static float WAIT_BEFORE_POP = 0.25f; // the lower this setting is, the faster matched tiles fuse
 	public static float WAIT_AFTER_POP = 0.1f; 
-	public static float ANIMATION_SPEED = 1f; // This is for a smoother falltTilesimation if WAIT_BEFORE_POP was changed
+	public static float ANIMATION_SPEED = 1f; // This is for a smoother fall animation if WAIT_BEFORE_POP was changed
 	
 	
 	// GameManager

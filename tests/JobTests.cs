@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// One test a job of ../shared/JOBS.md, played through the example's scenes and commands
+// One test a job the game offers, played through the example's scenes and commands
 public class JobTests {
 
 	[Fact]
